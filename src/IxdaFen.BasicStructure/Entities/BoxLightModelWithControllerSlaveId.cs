@@ -1,0 +1,7 @@
+namespace IxdaFen.BasicStructure.Entities
+{
+    public class BoxLightModelWithControllerSlaveId : BoxLightModel
+    {
+        public int ControllerSlaveId { get; set; }
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+using System.Collections.Generic;
+
+namespace IxdaFen.BasicStructure.Entities
+{
+    public class BoxesStack
+    {
+        public BoxesStack()
+        {
+        }
+
+        public Guid Id { get; set; }
+
+        public int Number { get; set; }
+        public string Description { get; set; }
+        public List<Box> Boxes { get; set; }
+        public int OrderBy { get; set; }
+        public int Type { get; set; }
+        public string Options { get; set; }
+    }
+}

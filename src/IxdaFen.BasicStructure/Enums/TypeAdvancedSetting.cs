@@ -1,0 +1,29 @@
+namespace IxdaFen.BasicStructure.Enums
+{
+    public enum TypeAdvancedSetting
+    {
+        TemperatureHumidity,
+        Fan,
+        HeatingElement,
+        Speaker,
+        Siren,
+        StackLight,
+        ClimateControl,
+        AirQualitiesSensor,
+        ExternalDevicesCommunicator,
+        PowerMeterSensor,
+        PresenceSensor,
+        DoorSensor,
+        BarcodeScanner,
+        Intrusion,
+        LocksStatusControl,
+        MasterStackLight,
+        MainLight,
+        ScreenAdvertisement,
+        RgbLedStrip,
+        Printer,
+        Display,
+        SurveillanceCameras,
+        FaceCamera
+    }
+}

@@ -1,0 +1,7 @@
+namespace IxdaFen.BasicStructure.OptionsModels
+{
+    public class MasterStackLightOptionsModel : AdvancedSettingsStatusModel
+    {
+        public int? Relay { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace IxdaFen.BasicStructure.OptionsModels
+{
+    public class SirenOptionsModel : AdvancedSettingsStatusModel
+    {
+        public int? Relay { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace IxdaFen.BasicStructure.OptionsModels
+{
+    public class SpeakerOptionsModel : AdvancedSettingsStatusModel
+    {
+    }
+}
