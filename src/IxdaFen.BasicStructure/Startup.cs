@@ -29,7 +29,22 @@ namespace IxdaFen.BasicStructure
             services.AddSingleton<ProximitySensorControllersDataController>();
             services.AddSingleton<ProximitySensorsDataController>();
 
-           
+            services.AddSingleton<IAddressLedStripService, AddressLedStripService>();
+            services.AddSingleton<IBoxClientStatisticService, BoxClientStatisticService>();
+            services.AddSingleton<IBoxInfoDetailsService, BoxInfoDetailsService>();
+            services.AddSingleton<IBoxLightService, BoxLightService>();
+            services.AddSingleton<IBoxService, BoxService>();
+            services.AddSingleton<IControllersService, ControllersService>();
+            services.AddSingleton<IIntrusionInfoService, IntrusionInfoService>();
+            services.AddSingleton<IIntrusionService, IntrusionService>();
+            services.AddSingleton<IIssueReportsService, IssueReportsService>();
+            services.AddSingleton<ILockService, LockService>();
+            services.AddSingleton<ILockerConfiguratorService, LockerConfiguratorService>();
+            services.AddSingleton<IParcelLockerSettingsService, ParcelLockerSettingsService>();
+            services.AddSingleton<IProximitySensorService, ProximitySensorService>();
+            services.AddSingleton<IReasonService, ReasonService>();
+            services.AddSingleton<IStackLightService, StackLightService>();
+            services.AddSingleton<IStackService, StackService>();
 
 
             return services;

@@ -64,14 +64,14 @@ namespace IxdaFen.BasicStructure.Services
 
         public virtual async Task<bool> UpdateIntrusionStatus(Guid id, IntrusionStatus status)
         {
-            var res = await _intrusionsData.UpdateIntrusionStatusAsync(id, status);
+            var res = await _intrusionsData.UpdateIntrusionStatus(id, status);
             return res;
 
         }
 
         public virtual async Task<bool> MarkAsSync(Guid id, bool isSync)
         {
-            bool res = await _intrusionsData.MarkAsSync(id, isSync);
+            bool res = await _intrusionsData.SetSyncStatus(id, isSync);
             return res;
         }
 

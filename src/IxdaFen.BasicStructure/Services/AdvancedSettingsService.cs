@@ -1,7 +1,6 @@
 using Mint.Hardware.Devices.Entities.Enums;
 using Dapper;
 using IxdaFen.BasicStructure.DataAccess.Controller;
-using IxdaFen.BasicStructure.DataAccess.Repository.Providers.SqlLiteRepositories;
 using IxdaFen.BasicStructure.Entities;
 using IxdaFen.BasicStructure.Enums;
 using IxdaFen.BasicStructure.Helpers;

@@ -47,7 +47,7 @@ namespace IxdaFen.BasicStructure.DataAccess.Controller
                 }
 
                 return string.IsNullOrWhiteSpace(Path.GetDirectoryName("BasicStructure_DBSQLite.db"))
-                    ? new SQLiteConnection("Data Source=\"" + Path.Combine(AppContext.BaseDirectory, "BasicStructure_DBSQLite.db") + "\"")
+                    ? new SQLiteConnection("Data Source=\"" + Path.Combine(AppContext.BaseDirectory, "BasicStructure_DBSQLite.db") + "\";Foreign Keys=False")
                     : new SQLiteConnection("Data Source=\"BasicStructure_DBSQLite.db\"");
             }
             catch (Exception e)
