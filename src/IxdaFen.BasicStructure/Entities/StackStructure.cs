@@ -14,6 +14,7 @@ namespace IxdaFen.BasicStructure.Entities
             OrderBy = boxesStack.OrderBy;
             Description = boxesStack.Description;
             Boxes = boxesStack.Boxes;
+            Type = boxesStack.Type;
         }
 
         public StackLightModel StackLight { get; set; }

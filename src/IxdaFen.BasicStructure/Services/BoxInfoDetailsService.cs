@@ -82,7 +82,7 @@ namespace IxdaFen.BasicStructure.Services
 
         public virtual Task<IEnumerable<BoxInfoDetails>> GetByActionNotSync(BoxInfoActions boxInfoActions)
         {
-            return null;
+            return _boxInfoDetailsDataController.GetByActionNotSync(new List<BoxInfoActions> { boxInfoActions });
         }
 
         public virtual Task<IEnumerable<BoxInfoDetails>> GetByListActionsNotSync(List<BoxInfoActions> listBoxInfoActions)

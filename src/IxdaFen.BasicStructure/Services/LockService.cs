@@ -419,7 +419,7 @@ namespace IxdaFen.BasicStructure.Services
                     var locksStatuses = StatusListener.Instance.GetControllerLocksStatus(lockItem.Controller.PortName, Convert.ToByte(lockItem.Controller.SlaveId));
                     if (locksStatuses != null && locksStatuses.Any())
                     {
-                        if (locksStatuses.Count() >= lockItem.HardwareId - 1)
+                        if (locksStatuses.Count() >= lockItem.HardwareId)
                         {
                             lockItem.IsLockOpen = locksStatuses[lockItem.HardwareId - 1];
                         }

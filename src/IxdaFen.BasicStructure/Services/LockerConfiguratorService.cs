@@ -155,7 +155,7 @@ namespace IxdaFen.BasicStructure.Services
                 FreshBoxTemperatureListener.Instance.ClearListeningControllers();
 
                 var devices =
-                    ModbusDeviceHelper.SearchDevices(portName, slaveId, 240, 200, 200);
+                    ModbusDeviceHelper.SearchDevices(portName, 115200, 240, 200, 200);
                 _lockService.LockStatusListenerStart();
                 return Task.FromResult(!devices.Any() ? null : devices.FirstOrDefault(item => item.SlaveId == (byte) slaveId));
             }

@@ -14,13 +14,14 @@ namespace IxdaFen.BasicStructure.DataAccess.Controller
             _sqLiteRepository = sqLiteRepository;
         }
 
-        public Task<bool> VacuumAsync()
+        public async Task<bool> VacuumAsync()
         {
             try
             {
-                return _sqLiteRepository.ExecuteNonQueryBoolAsync(@"
+                await _sqLiteRepository.ExecuteNonQueryAsync(@"
                     VACUUM; 
                     ", null);
+                return true;
             }
             catch (Exception ex)
             {

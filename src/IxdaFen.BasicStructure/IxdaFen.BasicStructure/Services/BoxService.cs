@@ -205,7 +205,7 @@ namespace IxdaFen.BasicStructure.Services
                     };
                     var locksStatuses = StatusListener.Instance.GetControllerLocksStatus(lockItem.Controller.PortName,
                         Convert.ToByte(lockItem.Controller.SlaveId));
-                    if (locksStatuses != null && locksStatuses.Count() > 0 && !(locksStatuses.Count() < lockItem.HardwareId - 1))
+                    if (locksStatuses != null && locksStatuses.Count() > 0 && !(locksStatuses.Count() < lockItem.HardwareId))
                     {
                         lockItem.IsLockOpen = locksStatuses[lockItem.HardwareId - 1];
                     }
@@ -240,7 +240,7 @@ namespace IxdaFen.BasicStructure.Services
                     lockItem.Controller = controllerList.FirstOrDefault(c => c.Id == item.ControllerId);
                     var locksStatuses = StatusListener.Instance.GetControllerLocksStatus(lockItem.Controller.PortName,
                         Convert.ToByte(lockItem.Controller.SlaveId));
-                    if (locksStatuses != null && locksStatuses.Count() > 0 && !(locksStatuses.Count() < lockItem.HardwareId - 1))
+                    if (locksStatuses != null && locksStatuses.Count() > 0 && !(locksStatuses.Count() < lockItem.HardwareId))
                     {
                         lockItem.IsLockOpen = locksStatuses[lockItem.HardwareId - 1];
                     }
@@ -379,7 +379,7 @@ namespace IxdaFen.BasicStructure.Services
                 if (controller == null)
                     return false;
                 var freshBoxCommunicator = (IFreshBoxCommunicator)Communicator.GetLocksCommunicator(controller.PortName,
-                    controller.SlaveId, controller.CommunicationProtocol, controller.FirmwareVersion);
+                    controller.SlaveId, controller.FirmwareVersion, controller.CommunicationProtocol);
                 freshBoxCommunicator.SetDesiredTemperature(_lock.HardwareId, desireTemperatureLock);
                 return true;
             }

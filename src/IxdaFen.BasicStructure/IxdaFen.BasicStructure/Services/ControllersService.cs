@@ -115,7 +115,8 @@ namespace IxdaFen.BasicStructure.Services
                             SerialNumber = device.SerialNumber,
                             SoftwareVersion = device.SoftwareVersion,
                             BoundRate = controller.BoundRate,
-                            IsWorking = controller.IsWorking
+                            IsWorking = controller.IsWorking,
+                            CommunicationProtocol = controller.CommunicationProtocol
                         });
                         if (!saveResult)
                             return false;

@@ -109,7 +109,8 @@ namespace IxdaFen.BasicStructure.Services
                        Description = stack.Description,
                        Number = stack.Number,
                        Options = stack.Options,
-                       OrderBy = stack.OrderBy
+                       OrderBy = stack.OrderBy,
+                       Type = stack.Type
                    }
                     );
                 res = c | l;
