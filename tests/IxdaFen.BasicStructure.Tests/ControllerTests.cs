@@ -1,0 +1,66 @@
+using IxdaFen.BasicStructure.Interfaces;
+using static IxdaFen.BasicStructure.Tests.LockerFixture;
+
+namespace IxdaFen.BasicStructure.Tests;
+
+[Collection(LockerCollection.Name)]
+public class ControllerTests(LockerFixture fixture)
+{
+    private IControllersService ControllersService => fixture.Get<IControllersService>();
+
+    [Fact]
+    public async Task ControllerIsFoundAndItsWorkingStatusChanged()
+    {
+        var port = NewPort();
+        await fixture.ConfigureCabinet(port, LockController(port, 1, 1), LockController(port, 2, 1));
+        var controllers = (await ControllersService.GetAll()).OrderBy(c => c.SlaveId).ToList();
+
+        Assert.Equal(2, (await ControllersService.GetById(controllers[1].Id)).SlaveId);
+        Assert.True(await ControllersService.ChangeControllerWorkingStatus(controllers[1].Id, false));
+        Assert.False((await ControllersService.GetById(controllers[1].Id)).IsWorking);
+        Assert.False(await ControllersService.ChangeControllerWorkingStatus(Guid.Empty, true));
+        Assert.False(await ControllersService.ChangeControllerWorkingStatus(Guid.NewGuid(), true));
+    }
+
+    [Fact]
+    public async Task ControllersDataIsRefreshedFromTheDevicesKeepingTheProtocol()
+    {
+        var port = NewPort();
+        await fixture.ConfigureCabinet(port, LockController(port, 1, 1, serialNumber: 10));
+        fixture.WriteDevices(LockController(port, 1, 1, serialNumber: 20, hardwareVersion: 2, softwareVersion: 3));
+
+        Assert.True(await ControllersService.UpdateControllersData());
+
+        var controller = (await ControllersService.GetAll()).Single();
+        Assert.Equal((20UL, 2, 3, 1), (controller.SerialNumber, controller.HardwareVersion, controller.SoftwareVersion, controller.CommunicationProtocol));
+
+        fixture.WriteDevices(); // the controller no longer answers
+        Assert.False(await ControllersService.UpdateControllersData());
+    }
+
+    [Fact]
+    public async Task ListenedControllerThatStopsAnsweringIsReportedNotWorking()
+    {
+        var controllersService = ControllersService; // it listens from its creation
+        var lockService = fixture.Get<ILockService>();
+        var port = NewPort();
+        await fixture.ConfigureCabinet(port, LockController(port, 1, 1), LockController(port, 2, 1));
+        var silent = (await controllersService.GetAll()).Single(c => c.SlaveId == 2);
+        var reported = new TaskCompletionSource();
+        lockService.OnControllerNotWorks = id =>
+        {
+            if (id == silent.Id)
+                reported.TrySetResult();
+        };
+        try
+        {
+            fixture.WriteDevices(LockController(port, 1, 1));
+
+            Assert.Same(reported.Task, await Task.WhenAny(reported.Task, Task.Delay(5000)));
+        }
+        finally
+        {
+            lockService.OnControllerNotWorks = null;
+        }
+    }
+}
