@@ -74,9 +74,9 @@ public class LockTests(LockerFixture fixture)
         fixture.WriteDevices(LockController(port, 1, 1)); // slave 2 stops answering
         var controllers = (await fixture.Get<IControllersService>().GetAll()).OrderBy(c => c.SlaveId).ToList();
         var working = new List<Guid>();
-        var notWorking = new List<Guid>();
+        var notWorking = new System.Collections.Concurrent.ConcurrentQueue<Guid>(); // the status listener reports from its own thread too
         LockService.OnControllerWorks = working.Add;
-        LockService.OnControllerNotWorks = notWorking.Add;
+        LockService.OnControllerNotWorks = notWorking.Enqueue;
         try
         {
             Assert.True(await LockService.LockStatusListenerStart());
