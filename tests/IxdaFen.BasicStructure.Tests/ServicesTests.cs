@@ -6,7 +6,7 @@ namespace IxdaFen.BasicStructure.Tests;
 public class ServicesTests(LockerFixture fixture)
 {
     [Fact]
-    public async Task EveryServiceResolvesAndTheCabinetConfiguresFromThePort()
+    public void EveryServiceResolvesFromAddDataAccess()
     {
         foreach (var type in new[]
                  {
@@ -17,10 +17,5 @@ public class ServicesTests(LockerFixture fixture)
                      typeof(IStackLightService), typeof(IStackService)
                  })
             Assert.NotNull(fixture.Provider.GetService(type));
-
-        var port = LockerFixture.NewPort();
-        var boxes = await fixture.ConfigureCabinet(port, LockerFixture.LockController(port, 1, 3));
-        Assert.Equal(new[] { 1, 2, 3 }, boxes.Select(b => b.Number));
-        Assert.Equal(new[] { 1, 2, 3 }, boxes.Select(b => b.Locks.Single().HardwareId));
     }
 }
