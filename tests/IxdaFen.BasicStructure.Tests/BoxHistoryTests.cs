@@ -33,8 +33,8 @@ public class BoxHistoryTests(LockerFixture fixture)
         var history = (await service.GetByBoxId(boxId)).ToList();
         Assert.Equal(new[] { Mine("cleaning"), Mine("open"), Mine("synced open") }, history.Select(h => h.Description).Order());
         var open = history.Single(h => h.Description == Mine("open"));
-        Assert.Equal((boxId, userId, BoxInfoActions.Open, VisitPageEnum.Courier, "P-1", false),
-            (open.BoxId, open.UserId, open.Action, open.Page, open.ParcelItemNumber, open.IsSync));
+        Assert.Equal((boxId, userId, BoxInfoActions.Open, VisitPageEnum.Courier, "P-1", false, true),
+            (open.BoxId, open.UserId, open.Action, open.Page, open.ParcelItemNumber, open.IsSync, open.IsOnline));
         var all = (await service.GetAll()).ToList();
         Assert.Contains(all, h => h.Description == Mine("other box open") && h.BoxId == otherBoxId);
         Assert.DoesNotContain(all, h => h.Description == Mine("no box"));
@@ -63,10 +63,10 @@ public class BoxHistoryTests(LockerFixture fixture)
     {
         var service = fixture.Get<IBoxInfoDetailsService>();
         var boxId = Guid.NewGuid();
-        var start = new DateTime(2024, 5, 6, 10, 0, 0);
+        var start = new DateTime(2024, 12, 20, 10, 0, 0); // the records run into the next month and year
         Task<bool> Record(int i) => service.SetBoxInfo(new BoxInfoDetails
         {
-            BoxId = boxId, Action = BoxInfoActions.Open, Description = $"record {i}", DateTime = start.AddSeconds(i)
+            BoxId = boxId, Action = BoxInfoActions.Open, Description = $"record {i}", DateTime = start.AddDays(i)
         });
 
         for (var i = 0; i < 30; i++)

@@ -1,3 +1,4 @@
+using IxdaFen.BasicStructure.DataAccess.Controller;
 using IxdaFen.BasicStructure.Entities;
 using IxdaFen.BasicStructure.Interfaces;
 
@@ -24,6 +25,12 @@ public class BoxStatisticTests(LockerFixture fixture)
         Assert.Equal((17, 41), (statistic.BoxNumber, statistic.StackNumber));
         var fromAll = Assert.Single(await service.GetStatisticsAll(), s => s.BoxId == boxId);
         Assert.Equal((statistic.Id, 2, 12, 17, 41), (fromAll.Id, fromAll.QuantityOfUse, fromAll.TotalTime, fromAll.BoxNumber, fromAll.StackNumber));
+
+        await fixture.Get<ISqLiteRepository>().ExecuteNonQueryAsync(
+            "INSERT INTO BoxClientStatistic (Id, BoxId, Date, QuantityOfUse, TotalTime) VALUES (@Id, @BoxId, @Date, 3, 4)",
+            new { Id = Guid.NewGuid().ToString(), BoxId = boxId.ToString(), Date = DateTime.Today.AddDays(-1).ToString() });
+        statistic = await service.GetStatisticsByBoxId(boxId);
+        Assert.Equal((5, 16), (statistic.QuantityOfUse, statistic.TotalTime)); // the uses of every day
 
         Assert.False(await service.SetBoxStatistic(Guid.Empty, 3));
         Assert.Null(await service.GetStatisticsByBoxId(Guid.Empty));

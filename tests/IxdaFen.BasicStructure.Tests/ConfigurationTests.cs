@@ -86,6 +86,8 @@ public class ConfigurationTests(LockerFixture fixture)
         Assert.Equal(new[] { 1, 2 }, controllers.Select(c => c.SlaveId));
         Assert.Equal(controller.Id, controllers[1].Id);
         Assert.Equal(5, (await lockService.GetLockList()).Count()); // the locks of slave 2 are not added twice
+
+        Assert.False(await Configurator.ConfigurationBySlaveId(port, 9)); // slave 9 does not answer
     }
 
     [Fact]

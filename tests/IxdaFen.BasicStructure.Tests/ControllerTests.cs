@@ -26,16 +26,35 @@ public class ControllerTests(LockerFixture fixture)
     public async Task ControllersDataIsRefreshedFromTheDevicesKeepingTheProtocol()
     {
         var port = NewPort();
-        await fixture.ConfigureCabinet(port, LockController(port, 1, 1, serialNumber: 10));
-        fixture.WriteDevices(LockController(port, 1, 1, serialNumber: 20, hardwareVersion: 2, softwareVersion: 3));
+        await fixture.ConfigureCabinet(port, LockController(port, 1, 1, serialNumber: 10), LockController(port, 2, 1));
+        fixture.WriteDevices(LockController(port, 1, 1, serialNumber: 20, hardwareVersion: 2, softwareVersion: 3), LockController(port, 2, 1));
 
         Assert.True(await ControllersService.UpdateControllersData());
 
-        var controller = (await ControllersService.GetAll()).Single();
+        var controller = (await ControllersService.GetAll()).Single(c => c.SlaveId == 1);
         Assert.Equal((20UL, 2, 3, 1), (controller.SerialNumber, controller.HardwareVersion, controller.SoftwareVersion, controller.CommunicationProtocol));
 
-        fixture.WriteDevices(); // the controller no longer answers
+        fixture.WriteDevices(LockController(port, 1, 1, serialNumber: 20, hardwareVersion: 2, softwareVersion: 3)); // slave 2 no longer answers
         Assert.False(await ControllersService.UpdateControllersData());
+
+        // the status listener runs again: slave 1 that stops answering is reported
+        var lockService = fixture.Get<ILockService>();
+        var reported = new TaskCompletionSource();
+        lockService.OnControllerNotWorks = id =>
+        {
+            if (id == controller.Id)
+                reported.TrySetResult();
+        };
+        try
+        {
+            fixture.WriteDevices();
+
+            Assert.Same(reported.Task, await Task.WhenAny(reported.Task, Task.Delay(5000)));
+        }
+        finally
+        {
+            lockService.OnControllerNotWorks = null;
+        }
     }
 
     [Fact]

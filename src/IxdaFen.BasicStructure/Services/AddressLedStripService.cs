@@ -30,10 +30,12 @@ namespace IxdaFen.BasicStructure.Services
                 foreach (SimpleStackLight simpleStackLight in simpleStackLights)
                 {
                     bool isSavedStackLight = await _stackLightDataController.InsertOrUpdateAsync(simpleStackLight.StackLight);
+                    if (!isSavedStackLight) return false;
 
                     foreach (SimpleBoxLightExt simpleBoxLight in simpleStackLight.Boxes)
                     {
                         bool isSavedBoxLight = await _boxLightDataController.InsertOrUpdateAsync(simpleBoxLight.BoxLight);
+                        if (!isSavedBoxLight) return false;
                     }
                 }
 

@@ -134,9 +134,9 @@ namespace IxdaFen.BasicStructure.Services
                 await _controllersDataController.RemoveAll();
                 await _intrusionsDataController.RemoveAll();
                 var device = ModbusDeviceHelper.SearchDeviceBySlaveId(portName, baudRate, slaveId);
-                await Process(portName, baudRate, device);
+                var res = await Process(portName, baudRate, device);
                 _lockService.LockStatusListenerStart();
-                return true;
+                return res;
             }
             catch (Exception ex)
             {

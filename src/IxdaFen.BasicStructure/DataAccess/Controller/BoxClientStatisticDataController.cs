@@ -77,12 +77,13 @@ namespace IxdaFen.BasicStructure.DataAccess.Controller
                             B.Number AS BoxNumber, 
 		                    S.Number AS StackNumber,
 		                    BCS.Date,
-		                    BCS.QuantityOfUse,
-		                    BCS.TotalTime
+		                    SUM(BCS.QuantityOfUse) AS QuantityOfUse,
+		                    SUM(BCS.TotalTime) AS TotalTime
                         FROM BoxClientStatistic AS BCS
                         LEFT JOIN Boxes AS B ON B.Id = BCS.BoxId COLLATE NOCASE
                         LEFT JOIN Stacks AS S ON S.Id = B.StackId COLLATE NOCASE
                         WHERE BoxId = @BoxId COLLATE NOCASE 
+                        GROUP BY BCS.BoxId
                     ", parameters);
 
             }

@@ -51,7 +51,7 @@ namespace IxdaFen.BasicStructure.DataAccess.Controller
                 parameters.Add("@Description", boxInfoDetails.Description);
                 parameters.Add("@Page", boxInfoDetails.Page);
                 parameters.Add("@IsSync", boxInfoDetails.IsSync);
-                parameters.Add("@DateTime", boxInfoDetails.DateTime.ToString());
+                parameters.Add("@DateTime", boxInfoDetails.DateTime.ToString("s"));
                 parameters.Add("@IsOnline", boxInfoDetails.IsOnline);
 
                 return _sqLiteRepository.ExecuteNonQueryBoolAsync(@"
@@ -181,6 +181,7 @@ namespace IxdaFen.BasicStructure.DataAccess.Controller
 		                        BID.Description,
 		                        BID.Page,
 		                        BID.IsSync,
+		                        BID.IsOnline,
 		                        BID.DateTime                                                
                         FROM BoxInfoDetails AS BID
                         LEFT JOIN Boxes AS B ON B.Id = BID.BoxId COLLATE NOCASE

@@ -1,6 +1,7 @@
 using Dapper;
 using System;
 using System.Data;
+using System.Globalization;
 
 namespace IxdaFen.BasicStructure.DataAccess.Handlers
 {
@@ -13,7 +14,10 @@ namespace IxdaFen.BasicStructure.DataAccess.Handlers
 
         public override DateTime Parse(object value)
         {
-            var dateTime = DateTime.Parse(value.ToString());
+            // SetValue stores seconds since 1970; a date stored as text is parsed
+            var dateTime = double.TryParse(value.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out var seconds)
+                ? new DateTime(1970, 1, 1).AddSeconds(seconds)
+                : DateTime.Parse(value.ToString());
 
             return dateTime;
         }

@@ -119,7 +119,10 @@ namespace IxdaFen.BasicStructure.Services
                             CommunicationProtocol = controller.CommunicationProtocol
                         });
                         if (!saveResult)
+                        {
+                            await _lockService.LockStatusListenerStart();
                             return false;
+                        }
                     }
                 }
                 await _lockService.LockStatusListenerStart();
@@ -128,6 +131,7 @@ namespace IxdaFen.BasicStructure.Services
             catch (Exception e)
             {
                 Logger.Here().Error(e, e.Message);
+                await _lockService.LockStatusListenerStart();
                 return false;
             }
         }
