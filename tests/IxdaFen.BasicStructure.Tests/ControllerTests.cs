@@ -38,42 +38,33 @@ public class ControllerTests(LockerFixture fixture)
         Assert.False(await ControllersService.UpdateControllersData());
 
         // the status listener runs again: slave 1 that stops answering is reported
-        var lockService = fixture.Get<ILockService>();
-        var reported = new TaskCompletionSource();
-        lockService.OnControllerNotWorks = id =>
-        {
-            if (id == controller.Id)
-                reported.TrySetResult();
-        };
-        try
-        {
-            fixture.WriteDevices();
-
-            Assert.Same(reported.Task, await Task.WhenAny(reported.Task, Task.Delay(5000)));
-        }
-        finally
-        {
-            lockService.OnControllerNotWorks = null;
-        }
+        await AssertReportedNotWorking(controller.Id, () => fixture.WriteDevices());
     }
 
     [Fact]
     public async Task ListenedControllerThatStopsAnsweringIsReportedNotWorking()
     {
         var controllersService = ControllersService; // it listens from its creation
-        var lockService = fixture.Get<ILockService>();
         var port = NewPort();
         await fixture.ConfigureCabinet(port, LockController(port, 1, 1), LockController(port, 2, 1));
         var silent = (await controllersService.GetAll()).Single(c => c.SlaveId == 2);
+
+        await AssertReportedNotWorking(silent.Id, () => fixture.WriteDevices(LockController(port, 1, 1)));
+    }
+
+    /// <summary>Makes the controller stop answering and waits until the lock service is told it does not work.</summary>
+    private async Task AssertReportedNotWorking(Guid controllerId, Action stopAnswering)
+    {
+        var lockService = fixture.Get<ILockService>();
         var reported = new TaskCompletionSource();
         lockService.OnControllerNotWorks = id =>
         {
-            if (id == silent.Id)
+            if (id == controllerId)
                 reported.TrySetResult();
         };
         try
         {
-            fixture.WriteDevices(LockController(port, 1, 1));
+            stopAnswering();
 
             Assert.Same(reported.Task, await Task.WhenAny(reported.Task, Task.Delay(5000)));
         }
