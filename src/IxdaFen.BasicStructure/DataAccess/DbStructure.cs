@@ -624,10 +624,9 @@ namespace IxdaFen.BasicStructure.DataAccess
 
 		private static string GetVersion()
 		{
-			var assemblyVersion = Assembly.GetExecutingAssembly();
-			var versionInfo = FileVersionInfo.GetVersionInfo(assemblyVersion.Location);
-			var Version = versionInfo.FileVersion;
-			return Version;
+			var assembly = Assembly.GetExecutingAssembly();
+			var versionInfo = FileVersionInfo.GetVersionInfo(assembly.Location);
+			return versionInfo.FileVersion;
 		}
 
 		private static readonly string Version = GetVersion();

@@ -122,7 +122,7 @@ namespace IxdaFen.BasicStructure.Services
                 }
             }
 
-            var res = await _boxesDataController.UpdateAsync((BoxBase)box).ConfigureAwait(false);
+            var res = await _boxesDataController.UpdateAsync(box).ConfigureAwait(false);
             var clearRes = await _locksDataController.ClearLocksForBox(box.Id).ConfigureAwait(false);
 
             var locks = await _locksDataController.GetByBoxIdAsync(box.Id).ConfigureAwait(false);
@@ -353,7 +353,7 @@ namespace IxdaFen.BasicStructure.Services
                 if (!box.DesireTemperature.HasValue)
                     await SetDesireTemperatureAsync(locks.FirstOrDefault(), 100).ConfigureAwait(false);
                 else
-                    await SetDesireTemperatureAsync(locks.FirstOrDefault(), (float)box.DesireTemperature.Value).ConfigureAwait(false);
+                    await SetDesireTemperatureAsync(locks.FirstOrDefault(), box.DesireTemperature.Value).ConfigureAwait(false);
                 return res;
             }
             catch (Exception ex)

@@ -102,8 +102,7 @@ namespace IxdaFen.BasicStructure.Services
                 res |= await _boxesDataController.RemoveByStackId(stack.Id);
                 
                 // update stack info
-                var c = res;
-                var l = await _stacksDataController.InsertOrUpdateAsync(new StackBase()
+                res |= await _stacksDataController.InsertOrUpdateAsync(new StackBase()
                    {
                        Id = stack.Id,
                        Description = stack.Description,
@@ -113,13 +112,11 @@ namespace IxdaFen.BasicStructure.Services
                        Type = stack.Type
                    }
                     );
-                res = c | l;
               
                 // insert or update all boxes from stack
                 foreach (var box in stack.Boxes)
                 {
-                    var x = res;
-                    var as1 = await _boxesDataController.InsertOrUpdateAsync(new Box()
+                    res &= await _boxesDataController.InsertOrUpdateAsync(new Box()
                     {
                         Id = box.Id,
                         Deviation = box.Deviation,
@@ -137,12 +134,10 @@ namespace IxdaFen.BasicStructure.Services
                         OpenTime = box.OpenTime,
                     });
                     
-                    res = x & as1;
                     // insert or update all locks from box
                     foreach (var itemLock in box.Locks)
                     {
-                        var do1 = res;
-                        var id = await _locksDataController.InsertOrUpdateAsync(new Lock()
+                        res &= await _locksDataController.InsertOrUpdateAsync(new Lock()
                         {
                             Id = itemLock.Id,
                             Disable = itemLock.Disable,
@@ -150,7 +145,6 @@ namespace IxdaFen.BasicStructure.Services
                             ControllerId = itemLock.ControllerId,
                             HardwareId = itemLock.HardwareId
                         });
-                        res = do1 & id;
                     }
                 }
 
