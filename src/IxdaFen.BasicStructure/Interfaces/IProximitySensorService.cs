@@ -35,9 +35,9 @@ namespace IxdaFen.BasicStructure.Interfaces
 		/// <summary>
 		/// Получить датчик по его Id
 		/// </summary>
-		/// <param name="lockId"></param>
+		/// <param name="sensorId"></param>
 		/// <returns></returns>
-		Task<ProximitySensorExt> GetById(Guid lockId);
+		Task<ProximitySensorExt> GetById(Guid sensorId);
 
 		/// <summary>
 		/// Получить датчик по Id ячейки, к которой он присоединён

@@ -34,8 +34,8 @@ namespace IxdaFen.BasicStructure.Services
         {
             try
             {
-                var boxes = await _boxLightDataController.GetByBoxIdAsync(boxId);
-                return boxes;
+                var boxLight = await _boxLightDataController.GetByBoxIdAsync(boxId);
+                return boxLight;
             }
             catch (Exception ex)
             {
@@ -50,8 +50,8 @@ namespace IxdaFen.BasicStructure.Services
         {
             try
             {
-                var boxes = await _boxLightDataController.GetWithControllerSlaveByBoxIdAsync(boxId);
-                return boxes;
+                var boxLight = await _boxLightDataController.GetWithControllerSlaveByBoxIdAsync(boxId);
+                return boxLight;
             }
             catch (Exception ex)
             {

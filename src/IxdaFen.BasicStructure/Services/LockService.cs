@@ -308,16 +308,16 @@ namespace IxdaFen.BasicStructure.Services
 
                             OnControllerNotWorks?.Invoke(controller.Id);
                         }
-                        var m = new InfoModel()
+                        var infoModel = new InfoModel()
                         {
                             Type = (DeviceType)controller.FirmwareVersion
                         };
-                        if (DeviceTypeHelper.IsFreshBox(m))
+                        if (DeviceTypeHelper.IsFreshBox(infoModel))
                         {
                             FreshBoxTemperatureListener.Instance.AddControllerToListening(
                                 controller.PortName,
                                 controller.SlaveId,
-                                m.Type,
+                                infoModel.Type,
                                 locks);
                             isFreshBox = true;
 

@@ -478,8 +478,8 @@ namespace IxdaFen.BasicStructure.Services
                     //Add NEW
                     Logger.Here().Information("LockerConfiguratorService Process controller is null");
                     controllerModel.Id = Guid.NewGuid();
-                    var isTrayCreated = await _controllersDataController.CreateAsync(controllerModel);
-                    if (!isTrayCreated) return false;
+                    var isControllerCreated = await _controllersDataController.CreateAsync(controllerModel);
+                    if (!isControllerCreated) return false;
                 }
                 else
                 {

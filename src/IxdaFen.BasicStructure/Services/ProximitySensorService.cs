@@ -45,26 +45,26 @@ namespace IxdaFen.BasicStructure.Services
         {
             try
             {
-                var lockListRes = await _proximitySensorsDataController.GetAllNotUsedAsync();
+                var sensorListRes = await _proximitySensorsDataController.GetAllNotUsedAsync();
 
-                var lockList = new List<ProximitySensorExt>();
-                foreach (var lockItem in lockListRes)
+                var sensorList = new List<ProximitySensorExt>();
+                foreach (var sensorItem in sensorListRes)
                 {
-                    var controllerRes = await _proximitySensorControllersDataController.GetById(lockItem.ControllerId);
-                    var lockExt = new ProximitySensorExt()
+                    var controllerRes = await _proximitySensorControllersDataController.GetById(sensorItem.ControllerId);
+                    var sensorExt = new ProximitySensorExt()
                     {
-                        Id = lockItem.Id,
-                        BoxId = lockItem.BoxId,
-                        Disable = lockItem.Disable,
-                        HardwareId = lockItem.HardwareId,
+                        Id = sensorItem.Id,
+                        BoxId = sensorItem.BoxId,
+                        Disable = sensorItem.Disable,
+                        HardwareId = sensorItem.HardwareId,
                         Controller  = controllerRes,
-                        ControllerId = lockItem.ControllerId
+                        ControllerId = sensorItem.ControllerId
                     };
 
-                    lockList.Add(lockExt);
+                    sensorList.Add(sensorExt);
                 }
 
-                return lockList;
+                return sensorList;
             }
             catch (Exception ex)
             {
@@ -79,16 +79,16 @@ namespace IxdaFen.BasicStructure.Services
                 var controllerRes = await _proximitySensorControllersDataController.GetBySlaveIdAsync(slaveId);
                 if (controllerRes == null) return null;
 
-                var lockListRes = await _proximitySensorsDataController.GetByControllerId(controllerRes.Id);
+                var sensorListRes = await _proximitySensorsDataController.GetByControllerId(controllerRes.Id);
 
-                return lockListRes?.Select(lockItem => new ProximitySensorExt()
+                return sensorListRes?.Select(sensorItem => new ProximitySensorExt()
                 {
-                    Id = lockItem.Id,
-                    BoxId = lockItem.BoxId,
-                    Disable = lockItem.Disable,
-                    HardwareId = lockItem.HardwareId,
+                    Id = sensorItem.Id,
+                    BoxId = sensorItem.BoxId,
+                    Disable = sensorItem.Disable,
+                    HardwareId = sensorItem.HardwareId,
                     Controller = controllerRes,
-                    ControllerId = lockItem.ControllerId
+                    ControllerId = sensorItem.ControllerId
                 }).ToList();
             }
             catch (Exception ex)
@@ -98,26 +98,26 @@ namespace IxdaFen.BasicStructure.Services
             }
         }
 
-        public virtual async Task<ProximitySensorExt> GetById(Guid lockId)
+        public virtual async Task<ProximitySensorExt> GetById(Guid sensorId)
         {
             try
             {
-                var lockItem = await _proximitySensorsDataController.GetByIdAsync(lockId);
-                if (lockItem == null) return null;
+                var sensorItem = await _proximitySensorsDataController.GetByIdAsync(sensorId);
+                if (sensorItem == null) return null;
 
-                var controller = await _proximitySensorControllersDataController.GetById(lockItem.ControllerId);
+                var controller = await _proximitySensorControllersDataController.GetById(sensorItem.ControllerId);
                 if (controller == null) return  null;
 
-                var lockExt = new ProximitySensorExt()
+                var sensorExt = new ProximitySensorExt()
                 {
-                    Id = lockItem.Id,
-                    BoxId = lockItem.BoxId,
-                    Disable = lockItem.Disable,
-                    HardwareId = lockItem.HardwareId,
+                    Id = sensorItem.Id,
+                    BoxId = sensorItem.BoxId,
+                    Disable = sensorItem.Disable,
+                    HardwareId = sensorItem.HardwareId,
                     Controller = controller,
-                    ControllerId = lockItem.ControllerId
+                    ControllerId = sensorItem.ControllerId
                 };
-                return lockExt;
+                return sensorExt;
             }
             catch (Exception ex)
             {
@@ -135,7 +135,7 @@ namespace IxdaFen.BasicStructure.Services
                 var controller = await _proximitySensorControllersDataController.GetById(proximitySensorItem.ControllerId);
                 if (controller == null) return null;
 
-                var lockExt = new ProximitySensorExt()
+                var sensorExt = new ProximitySensorExt()
                 {
                     Id = proximitySensorItem.Id,
                     BoxId = proximitySensorItem.BoxId,
@@ -144,7 +144,7 @@ namespace IxdaFen.BasicStructure.Services
                     Controller = controller,
                     ControllerId = proximitySensorItem.ControllerId
                 };
-                return lockExt;
+                return sensorExt;
             }
             catch (Exception ex)
             {
@@ -167,7 +167,7 @@ namespace IxdaFen.BasicStructure.Services
                     status = ProximitySensorListener.Instance.GetProximitySensorStatusByController(controller.PortName, 
                         (byte)controller.SlaveId, proximitySensorItem.HardwareId) ?? false;
 
-                var lockExt = new ProximitySensorExt()
+                var sensorExt = new ProximitySensorExt()
                 {
                     Id = proximitySensorItem.Id,
                     BoxId = proximitySensorItem.BoxId,
@@ -177,7 +177,7 @@ namespace IxdaFen.BasicStructure.Services
                     ControllerId = proximitySensorItem.ControllerId,
                     IsDetectedBarrier = status
                 };
-                return lockExt;
+                return sensorExt;
             }
             catch (Exception ex)
             {

@@ -81,8 +81,8 @@ namespace IxdaFen.BasicStructure.Services
         {
             try
             {
-                var reasons = await _reasonDataController.GetByIdAsync(reasonId);
-                return reasons;
+                var reason = await _reasonDataController.GetByIdAsync(reasonId);
+                return reason;
             }
             catch (Exception e)
             {

@@ -28,12 +28,12 @@ namespace IxdaFen.BasicStructure.DataAccess.Controller
                 parameters.Add("@BoxId", boxId.ToString());
                 parameters.Add("@Date", DateTime.Now.Date.ToString());
 
-                var isStatisticFound = await _sqLiteRepository.GetOneAsync<BoxClientStatistic>(
+                var statistic = await _sqLiteRepository.GetOneAsync<BoxClientStatistic>(
                         @"
                         SELECT * FROM BoxClientStatistic WHERE BoxId = @BoxId AND Date = @Date COLLATE NOCASE
                     ", parameters);
 
-                if (isStatisticFound == null)
+                if (statistic == null)
                 {
                     parameters.Add("@Id", Guid.NewGuid().ToString());
                     parameters.Add("@QuantityOfUse", 1);
@@ -45,8 +45,8 @@ namespace IxdaFen.BasicStructure.DataAccess.Controller
                         ", parameters);
                 }
 
-                parameters.Add("@QuantityOfUse", ++isStatisticFound.QuantityOfUse);
-                parameters.Add("@TotalTime", isStatisticFound.TotalTime + totalMinutes);
+                parameters.Add("@QuantityOfUse", ++statistic.QuantityOfUse);
+                parameters.Add("@TotalTime", statistic.TotalTime + totalMinutes);
 
                 return await _sqLiteRepository.ExecuteNonQueryBoolAsync(@"
                             UPDATE BoxClientStatistic 

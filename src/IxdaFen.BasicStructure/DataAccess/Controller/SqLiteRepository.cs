@@ -109,8 +109,8 @@ namespace IxdaFen.BasicStructure.DataAccess.Controller
 
                 await connection.OpenAsync();
 
-                var row = await connection.QueryAsync<TModel>(query, parameters);
-                return row;
+                var rows = await connection.QueryAsync<TModel>(query, parameters);
+                return rows;
             }
             finally
             {
@@ -129,9 +129,9 @@ namespace IxdaFen.BasicStructure.DataAccess.Controller
 
                 await connection.OpenAsync();
 
-                var row = await connection.ExecuteAsync(query, parameters);
+                var affectedRows = await connection.ExecuteAsync(query, parameters);
 
-                return row;
+                return affectedRows;
             }
             finally
             {
@@ -150,9 +150,9 @@ namespace IxdaFen.BasicStructure.DataAccess.Controller
 
                 await connection.OpenAsync();
 
-                var row = await connection.ExecuteAsync(query, parameters);
+                var affectedRows = await connection.ExecuteAsync(query, parameters);
 
-                return row >= 1;
+                return affectedRows >= 1;
             }
             finally
             {
