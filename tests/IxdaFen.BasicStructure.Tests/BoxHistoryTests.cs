@@ -53,6 +53,7 @@ public class BoxHistoryTests(LockerFixture fixture)
         Assert.Equal(new[] { Mine("cleaning"), Mine("open"), Mine("other box open") },
             await MineNotSynced(BoxInfoActions.Open, BoxInfoActions.Cleaning));
 
+        Assert.False(await service.MarkedAsSync(new[] { new BoxInfoDetails { Id = Guid.NewGuid() }, history[0] })); // the first is not stored
         Assert.True(await service.MarkedAsSync(history.Where(h => !h.IsSync)));
         Assert.All(await service.GetByBoxId(boxId), h => Assert.True(h.IsSync));
         Assert.Equal(new[] { Mine("other box open") }, await MineNotSynced(BoxInfoActions.Open, BoxInfoActions.Cleaning));

@@ -38,6 +38,7 @@ public class BoxTests(LockerFixture fixture)
         Assert.True(await BoxService.UpdateStatus(found, BoxStatus.Reserved));
         Assert.Equal(BoxStatus.Reserved, (await BoxService.GetById(box.Id)).Status);
 
+        Assert.False(await BoxService.Update(new Box { Id = Guid.NewGuid(), Number = 42 })); // a box that is not stored
         Assert.True(await BoxService.Delete(box.Id));
         Assert.Null(await BoxService.GetById(box.Id));
         Assert.Null(await fixture.Get<IBoxLightService>().GetBoxLightConfigByBoxId(box.Id));

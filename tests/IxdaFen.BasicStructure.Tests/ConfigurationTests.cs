@@ -73,10 +73,11 @@ public class ConfigurationTests(LockerFixture fixture)
     public async Task ControllersAndLocksAreConfiguredBySlaveIdThenAllAutomatically()
     {
         var port = NewPort();
-        fixture.WriteDevices(LockController(port, 1, 2), LockController(port, 2, 3));
+        var boxes = await fixture.ConfigureCabinet(port, LockController(port, 1, 2), LockController(port, 2, 3));
         var lockService = fixture.Get<ILockService>();
 
         Assert.True(await Configurator.ConfigurationBySlaveId(port, 2));
+        Assert.Null(await fixture.Get<IBoxLightService>().GetBoxLightConfigByBoxId(boxes[0].Id)); // box lights go with the boxes
         var controller = (await fixture.Get<IControllersService>().GetAll()).Single();
         Assert.Equal(2, controller.SlaveId);
         Assert.Equal(new[] { 1, 2, 3 }, (await lockService.GetNotUsedLockList()).Select(l => l.HardwareId).Order());
@@ -88,6 +89,9 @@ public class ConfigurationTests(LockerFixture fixture)
         Assert.Equal(5, (await lockService.GetLockList()).Count()); // the locks of slave 2 are not added twice
 
         Assert.False(await Configurator.ConfigurationBySlaveId(port, 9)); // slave 9 does not answer
+
+        fixture.WriteDevices(LockController(port, 1, 2), LockController(port, 3, 1, baudRate: 9600));
+        Assert.False(await Configurator.AutoConfiguration(port, 9600)); // its locks are read at the default rate only
     }
 
     [Fact]

@@ -1,3 +1,4 @@
+using IxdaFen.BasicStructure.DataAccess.Controller;
 using IxdaFen.BasicStructure.Interfaces;
 using static IxdaFen.BasicStructure.Tests.LockerFixture;
 
@@ -27,14 +28,15 @@ public class ControllerTests(LockerFixture fixture)
     {
         var port = NewPort();
         await fixture.ConfigureCabinet(port, LockController(port, 1, 1, serialNumber: 10), LockController(port, 2, 1));
-        fixture.WriteDevices(LockController(port, 1, 1, serialNumber: 20, hardwareVersion: 2, softwareVersion: 3), LockController(port, 2, 1));
+        fixture.WriteDevices(LockController(port, 1, 1, FreshBoxControllerType, serialNumber: 20, hardwareVersion: 2, softwareVersion: 3), LockController(port, 2, 1));
 
         Assert.True(await ControllersService.UpdateControllersData());
 
         var controller = (await ControllersService.GetAll()).Single(c => c.SlaveId == 1);
-        Assert.Equal((20UL, 2, 3, 1), (controller.SerialNumber, controller.HardwareVersion, controller.SoftwareVersion, controller.CommunicationProtocol));
+        Assert.Equal((FreshBoxControllerType, 20UL, 2, 3, 1),
+            (controller.FirmwareVersion, controller.SerialNumber, controller.HardwareVersion, controller.SoftwareVersion, controller.CommunicationProtocol));
 
-        fixture.WriteDevices(LockController(port, 1, 1, serialNumber: 20, hardwareVersion: 2, softwareVersion: 3)); // slave 2 no longer answers
+        fixture.WriteDevices(LockController(port, 1, 1, FreshBoxControllerType, serialNumber: 20, hardwareVersion: 2, softwareVersion: 3)); // slave 2 no longer answers
         Assert.False(await ControllersService.UpdateControllersData());
 
         // the status listener runs again: slave 1 that stops answering is reported
@@ -48,6 +50,18 @@ public class ControllerTests(LockerFixture fixture)
         var port = NewPort();
         await fixture.ConfigureCabinet(port, LockController(port, 1, 1), LockController(port, 2, 1));
         var silent = (await controllersService.GetAll()).Single(c => c.SlaveId == 2);
+
+        // a reconfiguration that fails while removing the old structure listens again
+        var repository = fixture.Get<ISqLiteRepository>();
+        await repository.ExecuteNonQueryAsync("ALTER TABLE BoxesLight RENAME TO BoxesLightAway");
+        try
+        {
+            Assert.False(await fixture.Get<ILockerConfiguratorService>().AutoConfigurationAndCreateBoxes(port));
+        }
+        finally
+        {
+            await repository.ExecuteNonQueryAsync("ALTER TABLE BoxesLightAway RENAME TO BoxesLight");
+        }
 
         await AssertReportedNotWorking(silent.Id, () => fixture.WriteDevices(LockController(port, 1, 1)));
     }

@@ -1,3 +1,4 @@
+using IxdaFen.BasicStructure.DataAccess.Controller;
 using IxdaFen.BasicStructure.Entities;
 using IxdaFen.BasicStructure.Enums;
 using IxdaFen.BasicStructure.Interfaces;
@@ -50,6 +51,9 @@ public class IntrusionTests(LockerFixture fixture)
         Assert.True(await service.UpdateIntrusionStatus(first.BoxId, IntrusionStatus.InProcessOfChecking));
         Assert.Equal(IntrusionStatus.InProcessOfChecking, (await service.GetById(first.Id)).Status);
         Assert.Equal(IntrusionStatus.New, (await service.GetById(second.Id)).Status);
+        var updatedAt = await fixture.Get<ISqLiteRepository>().GetOneAsync<string>(
+            "SELECT UpdatedAt FROM Intrusions WHERE Id = @Id", new { Id = first.Id.ToString() });
+        Assert.Matches(@"^\d{4}-\d\d-\d\d", updatedAt); // the sortable form the creation stores
 
         Assert.True(await service.UpdateIntrusionStatusForAll(IntrusionStatus.Checked));
         Assert.All(await service.GetAll(), i => Assert.Equal(IntrusionStatus.Checked, i.Status));

@@ -1,3 +1,4 @@
+using IxdaFen.BasicStructure.DataAccess.Controller;
 using IxdaFen.BasicStructure.Entities;
 using IxdaFen.BasicStructure.Interfaces;
 using static IxdaFen.BasicStructure.Tests.LockerFixture;
@@ -50,11 +51,14 @@ public class StackTests(LockerFixture fixture)
     public async Task StacksAreListedWithTheirLights()
     {
         var port = NewPort();
-        await fixture.ConfigureCabinet(port, LockController(port, 1, 1), LockController(port, 2, 2));
+        var boxes = await fixture.ConfigureCabinet(port, LockController(port, 1, 1), LockController(port, 2, 2));
+        var stackBase = await StackService.GetByBoxId(boxes[0].Id);
+        stackBase.Type = 3;
+        Assert.True(await StackService.Update(stackBase));
 
         var stacks = (await StackService.GetAllWithLight()).OrderBy(s => s.Number).ToList();
 
-        Assert.Equal(new[] { 1, 2 }, stacks.Select(s => s.Boxes.Count));
+        Assert.Equal(new[] { (1, 3), (2, 0) }, stacks.Select(s => (s.Boxes.Count, s.Type)));
         Assert.All(stacks, s => Assert.Equal(s.Id, s.StackLight.StackId));
         Assert.All(stacks.SelectMany(s => s.Boxes), b => Assert.Equal(b.Id, b.BoxLight.BoxId));
     }
@@ -81,6 +85,12 @@ public class StackTests(LockerFixture fixture)
         Assert.True(await StackService.Update(stack));
         var rewritten = await StackService.GetById(stack.Id);
         Assert.Equal(("rewritten", 4, 2), (rewritten.Description, rewritten.Type, rewritten.Boxes.Count(b => b.Locks.Count == 1)));
+
+        // ids stored in upper case: the locks of the stack's boxes are still cleared before they are written back
+        await fixture.Get<ISqLiteRepository>().ExecuteNonQueryAsync("UPDATE Boxes SET StackId = upper(StackId); UPDATE Locks SET BoxId = upper(BoxId)");
+        stack.Boxes[1].Locks.Clear();
+        Assert.True(await StackService.Update(stack));
+        Assert.Single(await fixture.Get<ILockService>().GetNotUsedLockList());
     }
 
     [Fact]
@@ -96,7 +106,8 @@ public class StackTests(LockerFixture fixture)
         stacks = (await StackService.GetAll()).OrderBy(s => s.Number).ToList();
         Assert.Equal(3, stacks.Count);
         Assert.All(stacks, s => Assert.Equal(12, s.Boxes.Sum(b => b.Size)));
-        Assert.Equal(6, stacks[1].Boxes.Single(b => b.IsMaster).Size);
+        Assert.Equal((6, 0), (stacks[1].Boxes.Single(b => b.IsMaster).Size, stacks[1].Boxes.Single(b => b.IsMaster).Number));
+        Assert.Equal(stacks.Sum(s => s.Boxes.Count), stacks.SelectMany(s => s.Boxes).Select(b => b.Number).Distinct().Count());
 
         Assert.True(await StackService.CreateFakeStructure(2, new List<int> { 2, 4 }, new List<int> { 1, 2 }, 8, 4));
         stacks = (await StackService.GetAll()).OrderBy(s => s.Number).ToList();
@@ -106,7 +117,8 @@ public class StackTests(LockerFixture fixture)
             var rows = stack.Boxes.GroupBy(b => b.OrderBy).ToList();
             Assert.Equal(8, rows.Sum(row => row.First().Size));
             Assert.All(rows, row => Assert.Equal(4, row.Sum(b => b.Width)));
+            Assert.Equal(stack.Boxes.Count, stack.Boxes.SelectMany(b => b.Locks).Select(l => l.HardwareId).Distinct().Count()); // one lock each
         }
-        Assert.Equal(4, stacks[1].Boxes.Single(b => b.IsMaster).Width);
+        Assert.Equal((4, 0), (stacks[1].Boxes.Single(b => b.IsMaster).Width, stacks[1].Boxes.Single(b => b.IsMaster).Number));
     }
 }

@@ -39,11 +39,12 @@ internal class DbCreator
             connection = new System.Data.SQLite.SQLiteConnection("Data Source=\"" + dataBaseFile + "\"");
 
         connection.Open();
+        try
+        {
+            //Add the Schema of the Database In initialization. If the tables are not written propperly it fails since dapper mixes the namespaces
 
-        //Add the Schema of the Database In initialization. If the tables are not written propperly it fails since dapper mixes the namespaces
-
-        Logger.Here().Information("Create Schema Database Start");
-        connection.Execute(@"
+            Logger.Here().Information("Create Schema Database Start");
+            connection.Execute(@"
 				BEGIN TRANSACTION;	
 					DROP TABLE IF EXISTS ""BoxInfoDetails"";
 					CREATE TABLE IF NOT EXISTS ""BoxInfoDetails"" (
@@ -235,9 +236,13 @@ internal class DbCreator
 					END;
 				COMMIT;
 			");
-        connection.Execute(DbStructure.InsertVersionInTable);
-        connection.Close();
-        connection.Dispose();
+            connection.Execute(DbStructure.InsertVersionInTable);
+        }
+        finally
+        {
+            connection.Close();
+            connection.Dispose();
+        }
     }
 
     /// <summary>
@@ -254,18 +259,22 @@ internal class DbCreator
             connection = new System.Data.SQLite.SQLiteConnection("Data Source=\"" + dataBaseFile + "\"");
 
         connection.Open();
-
-        //Add the Schema of the Database In initialization. If the tables are not written propperly it fails since dapper mixes the namespaces
-        CheckValidTable(connection);
-        CheckTables(connection);
-        CheckColumns(connection);
-        DeleteColumns(connection);
-        CheckValues(connection);
-        CheckTriggers(connection);
-        CheckColumnTypes(connection);
-
-        connection.Close();
-        connection.Dispose();
+        try
+        {
+            //Add the Schema of the Database In initialization. If the tables are not written propperly it fails since dapper mixes the namespaces
+            CheckValidTable(connection);
+            CheckTables(connection);
+            CheckColumns(connection);
+            DeleteColumns(connection);
+            CheckValues(connection);
+            CheckTriggers(connection);
+            CheckColumnTypes(connection);
+        }
+        finally
+        {
+            connection.Close();
+            connection.Dispose();
+        }
     }
 
     /// <summary>

@@ -12,6 +12,7 @@ namespace IxdaFen.BasicStructure.Entities
             Number = boxesStack.Number;
             Options = boxesStack.Options;
             OrderBy = boxesStack.OrderBy;
+            Type = boxesStack.Type;
             Description = boxesStack.Description;
             Boxes = boxesStack.Boxes;
         }

@@ -72,10 +72,10 @@ namespace IxdaFen.BasicStructure.Services
         public virtual async Task<bool> MarkedAsSync(IEnumerable<BoxInfoDetails> boxInfoDetails)
         {
 
-            var isMarked = false;
+            var isMarked = boxInfoDetails.Any();
             foreach (BoxInfoDetails boxInfoDetail in boxInfoDetails)
             {
-                isMarked = await _boxInfoDetailsDataController.MarkedAsSync(boxInfoDetail.Id);
+                isMarked &= await _boxInfoDetailsDataController.MarkedAsSync(boxInfoDetail.Id);
             }
             return isMarked;
         }

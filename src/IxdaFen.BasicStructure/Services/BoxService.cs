@@ -133,7 +133,7 @@ namespace IxdaFen.BasicStructure.Services
                     await _locksDataController.AddBoxToLock(_lock.Id, box.Id).ConfigureAwait(false);
                 }
             }
-            return true;
+            return res;
         }
 
         /// <summary>

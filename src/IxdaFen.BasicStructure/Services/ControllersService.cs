@@ -110,7 +110,7 @@ namespace IxdaFen.BasicStructure.Services
                             Id = controller.Id,
                             SlaveId = controller.SlaveId,
                             PortName = controller.PortName,
-                            FirmwareVersion = controller.FirmwareVersion,
+                            FirmwareVersion = (int)device.Type,
                             HardwareVersion = device.HardwareVersion,
                             SerialNumber = device.SerialNumber,
                             SoftwareVersion = device.SoftwareVersion,

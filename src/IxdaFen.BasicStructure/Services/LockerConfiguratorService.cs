@@ -86,6 +86,7 @@ namespace IxdaFen.BasicStructure.Services
             catch (Exception ex)
             {
                 Logger.Here().Error(ex, ex.Message);
+                await _lockService.LockStatusListenerStart();
                 return null;
             }
         }
@@ -103,18 +104,20 @@ namespace IxdaFen.BasicStructure.Services
                 FreshBoxTemperatureListener.Instance.ClearListeningControllers();
                 var devices = DeviceHelper.SearchDevices(comPort, baudRate, maxSlaveId, communicationType,
                     readTimeOutMilliseconds, writeTimeOutMilliseconds);
+                var res = true;
                 foreach (var device in devices)
                 {
-                    await Process(comPort, baudRate, device, communicationType);
+                    res &= await Process(comPort, baudRate, device, communicationType);
                     await Task.Delay(50);
                 }
 
-                _lockService.LockStatusListenerStart();
-                return true;
+                await _lockService.LockStatusListenerStart();
+                return res;
             }
             catch (Exception ex)
             {
                 Logger.Here().Error(ex, ex.Message);
+                await _lockService.LockStatusListenerStart();
                 return false;
             }
         }
@@ -127,6 +130,7 @@ namespace IxdaFen.BasicStructure.Services
                 StatusListener.Instance.ClearListeningControllers();
                 FreshBoxTemperatureListener.Instance.StopListener();
                 FreshBoxTemperatureListener.Instance.ClearListeningControllers();
+                await _boxLightDataController.RemoveAll();
                 await _boxesDataController.RemoveAll();
                 await _stackLightDataController.RemoveAll();
                 await _stacksDataController.RemoveAll();
@@ -135,12 +139,13 @@ namespace IxdaFen.BasicStructure.Services
                 await _intrusionsDataController.RemoveAll();
                 var device = ModbusDeviceHelper.SearchDeviceBySlaveId(portName, baudRate, slaveId);
                 var res = await Process(portName, baudRate, device);
-                _lockService.LockStatusListenerStart();
+                await _lockService.LockStatusListenerStart();
                 return res;
             }
             catch (Exception ex)
             {
                 Logger.Here().Error(ex, ex.Message);
+                await _lockService.LockStatusListenerStart();
                 return false;
             }
         }
@@ -162,6 +167,7 @@ namespace IxdaFen.BasicStructure.Services
             catch (Exception ex)
             {
                 Logger.Here().Error(ex, ex.Message);
+                _lockService.LockStatusListenerStart();
                 return Task.FromResult<InfoModel>(null);
             }
         }
@@ -183,6 +189,7 @@ namespace IxdaFen.BasicStructure.Services
             catch (Exception ex)
             {
                 Logger.Here().Error(ex, ex.Message);
+                _lockService.LockStatusListenerStart();
                 return Task.FromResult<IEnumerable<InfoModel>>(null);
             }
         }
@@ -229,6 +236,7 @@ namespace IxdaFen.BasicStructure.Services
             catch (Exception ex)
             {
                 Logger?.Here().Error(ex, ex.Message);
+                await _lockService.LockStatusListenerStart();
                 return false;
             }
         }
@@ -323,9 +331,9 @@ namespace IxdaFen.BasicStructure.Services
                         Type = BoxType.Default
                     };
                     var isCreatedBox = await _boxesDataController.CreateAsync(box);
-                    await _boxLightDataController.CreateAsync(new BoxLightModel(box.Id));
                     if (isCreatedBox)
                     {
+                        await _boxLightDataController.CreateAsync(new BoxLightModel(box.Id));
                         _realBoxNumber++;
 
                         var lockModel = new Lock
@@ -389,6 +397,7 @@ namespace IxdaFen.BasicStructure.Services
                             Type = templateBox.Type
                         };
                         var isCreatedBox = await _boxesDataController.CreateAsync(box);
+                        if (!isCreatedBox) continue;
                         await _boxLightDataController.CreateAsync(new BoxLightModel(box.Id));
                         if (templateBox.Locks == null || !(templateBox.Locks.Count > 0)) continue;
                         foreach (var templateLock in templateBox.Locks)
@@ -487,7 +496,7 @@ namespace IxdaFen.BasicStructure.Services
                 }
 
                 var hardware = Communicator.GetLocksCommunicator(portName, deviceInfoModel.SlaveId,
-                    deviceInfoModel.Type, CommunicationTypeEnum.Auto);
+                    deviceInfoModel.Type, communicationType);
                 if (hardware == null)
                 {
                     Logger.Here().Information("BasicStructure LockerConfiguratorService Process hardware == null");
@@ -550,6 +559,7 @@ namespace IxdaFen.BasicStructure.Services
             catch (Exception ex)
             {
                 Logger.Here().Error(ex, ex.Message);
+                await _lockService.LockStatusListenerStart();
                 return false;
             }
         }

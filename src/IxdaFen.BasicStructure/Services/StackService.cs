@@ -393,7 +393,8 @@ namespace IxdaFen.BasicStructure.Services
                     Number = stack.Number,
                     OrderBy = stack.OrderBy,
                     Boxes = boxes,
-                    Options = stack.Options
+                    Options = stack.Options,
+                    Type = stack.Type
                 };
                 return boxesStack;
                
@@ -554,7 +555,7 @@ namespace IxdaFen.BasicStructure.Services
                                 Id = Guid.NewGuid(),
                                 Deviation = null,
                                 Disable = false,
-                                Number = realBoxNumber,
+                                Number = boxNumber == masterBoxNumber ? 0 : realBoxNumber,
                                 Size = newRandomSizesForStack[boxNumber-1],
                                 Width = 4,
                                 Status = BoxStatus.Free,
@@ -683,6 +684,7 @@ namespace IxdaFen.BasicStructure.Services
                         IsWorking = true
                     };
                     await _controllersDataController.InsertOrUpdateAsync(controller);
+                    var hardwareId = 1;
 
                     if (stackNumber == countStacks / 2 + 1)
                     {
@@ -699,7 +701,7 @@ namespace IxdaFen.BasicStructure.Services
                                     Id = Guid.NewGuid(),
                                     Deviation = null,
                                     Disable = false,
-                                    Number = realBoxNumber,
+                                    Number = boxNumber == masterBoxNumber ? 0 : realBoxNumber,
                                     Size = newRandomSizesForStack[boxNumber-1][j-1].Item1,
                                     Width = newRandomSizesForStack[boxNumber-1][j-1].Item2,
                                     Status = BoxStatus.Free,
@@ -720,7 +722,7 @@ namespace IxdaFen.BasicStructure.Services
                                     Disable = false,
                                     BoxId = box.Id,
                                     ControllerId = controller.Id,
-                                    HardwareId = boxNumber,
+                                    HardwareId = hardwareId++,
                                 };
                                 await _locksDataController.InsertOrUpdateAsync(lockItem);
                                 j += 1;
@@ -761,7 +763,7 @@ namespace IxdaFen.BasicStructure.Services
                                     Disable = false,
                                     BoxId = box.Id,
                                     ControllerId = controller.Id,
-                                    HardwareId = boxNumber,
+                                    HardwareId = hardwareId++,
                                 };
 
 

@@ -129,7 +129,7 @@ public class IntrusionsDataController
             var parameters = new DynamicParameters();
             parameters.Add("@BoxId", boxId.ToString());
             parameters.Add("@Status", status);
-            parameters.Add("@UpdatedAt", DateTime.UtcNow.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            parameters.Add("@UpdatedAt", DateTime.UtcNow);
 
             return _sqLiteRepository.ExecuteNonQueryBoolAsync(@"
                         UPDATE Intrusions 
@@ -151,7 +151,7 @@ public class IntrusionsDataController
         {
             var parameters = new DynamicParameters();
             parameters.Add("@Status", status);
-            parameters.Add("@UpdatedAt", DateTime.UtcNow.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            parameters.Add("@UpdatedAt", DateTime.UtcNow);
 
             return _sqLiteRepository.ExecuteNonQueryBoolAsync(@"
                         UPDATE Intrusions 
@@ -173,7 +173,7 @@ public class IntrusionsDataController
             var parameters = new DynamicParameters();
             parameters.Add("@Status", status);
             parameters.Add("@UserId", userId.ToString());
-            parameters.Add("@UpdatedAt", DateTime.UtcNow.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            parameters.Add("@UpdatedAt", DateTime.UtcNow);
 
             return _sqLiteRepository.ExecuteNonQueryBoolAsync(@"
                         UPDATE Intrusions 
@@ -196,7 +196,7 @@ public class IntrusionsDataController
             var parameters = new DynamicParameters();
             parameters.Add("@Id", id.ToString());
             parameters.Add("@IsSync", isSync);
-            parameters.Add("@UpdatedAt", DateTime.UtcNow.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            parameters.Add("@UpdatedAt", DateTime.UtcNow);
 
             return _sqLiteRepository.ExecuteNonQueryBoolAsync(@"
                         UPDATE Intrusions 
@@ -218,7 +218,7 @@ public class IntrusionsDataController
         {
             var parameters = new DynamicParameters();
             parameters.Add("@IsSync", true);
-            parameters.Add("@UpdatedAt", DateTime.UtcNow.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            parameters.Add("@UpdatedAt", DateTime.UtcNow);
 
             return _sqLiteRepository.ExecuteNonQueryBoolAsync(@"
                         UPDATE Intrusions 

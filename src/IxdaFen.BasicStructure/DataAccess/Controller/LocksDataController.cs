@@ -273,7 +273,7 @@ namespace IxdaFen.BasicStructure.DataAccess.Controller
                 var query = @"
                         UPDATE Locks 
                         SET BoxId = NULL 
-                        WHERE BoxId IN (SELECT b.Id FROM Boxes b WHERE b.StackId = @StackId) COLLATE NOCASE
+                        WHERE BoxId COLLATE NOCASE IN (SELECT b.Id FROM Boxes b WHERE b.StackId = @StackId COLLATE NOCASE)
                     ";
                 return _sqLiteRepository.ExecuteNonQueryBoolAsync(query, dynamicParams);
             }

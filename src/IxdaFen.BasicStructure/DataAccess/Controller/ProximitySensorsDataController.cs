@@ -252,7 +252,7 @@ namespace IxdaFen.BasicStructure.DataAccess.Controller
                 return _sqLiteRepository.ExecuteNonQueryBoolAsync(@"
                         UPDATE ProximitySensors 
                         SET BoxId = NULL 
-                        WHERE BoxId IN (SELECT b.Id FROM Boxes b WHERE b.StackId = @StackId) COLLATE NOCASE
+                        WHERE BoxId COLLATE NOCASE IN (SELECT b.Id FROM Boxes b WHERE b.StackId = @StackId COLLATE NOCASE)
                     ", param);
             }
             catch (Exception e)

@@ -68,7 +68,7 @@ namespace IxdaFen.BasicStructure.DataAccess.Controller
             {
                 _readerWriterLock.EnterReadLock();
 
-                var connection = GetConnection(true);
+                using var connection = GetConnection(true);
 
                 return Task.FromResult(true);
             }
